@@ -44,9 +44,9 @@ public class BuildSelectionManager : MonoBehaviour
 
         Vector2 dir = center.position - Input.mousePosition;
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-        // Atan2 gives -180..180; adding 180 moves it to 0..360 so the 45-degree sector loop below
-        // covers every angle.
-        angle += 180f;
+        // Atan2 gives -180..180; adding 180 moves it to 0..360, and folding 360 (the mouse straight
+        // to the right) back to 0 lets the 45-degree sector loop below cover every angle.
+        angle = (angle + 180f) % 360f;
 
         float min = 80;
         float max = 208;
