@@ -27,7 +27,7 @@ while ((line = Console.ReadLine()) != null)
                 Input.buttonsDown.Add(words[1]);
                 break;
             case "frames":
-                for (int i = 0; i < Number(1); i++)
+                for (int i = 0, count = int.Parse(words[1]); i < count; i++)
                 {
                     Engine.RunFrame(ExampleScene.TimeStep);
                 }
