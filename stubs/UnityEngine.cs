@@ -73,7 +73,7 @@ namespace UnityEngine
             copy.transform.position = original.transform.position;
             copy.transform.eulerAngles = original.transform.eulerAngles;
             copy.transform.parent = parent;
-            foreach (Component c in original.components.Skip(1))
+            foreach (Component c in original.components.Where(c => c != original.transform))
             {
                 Component clone = (Component)c.MemberwiseClone();
                 clone.gameObject = copy;
