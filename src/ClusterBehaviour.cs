@@ -49,8 +49,8 @@ public class ClusterBehaviour : NetworkBehaviour
         // True once every spawned item reference is null, meaning destroyed.
         if(CheckCleaningState())
         {
-            // The same fade steps run here on the host and again on every client through the RPC,
-            // including the host itself.
+            // The same fade steps run here on the host and on every other client through the RPC,
+            // which the host itself skips.
             CleanStateClientRpc();
 
             var main = pollutionCloudPS.main;
@@ -68,9 +68,9 @@ public class ClusterBehaviour : NetworkBehaviour
             dissapearingTime -= Time.deltaTime;
 
             // Dividing by the shrinking remaining time makes the fade speed up as it nears zero;
-            // with 5 s left and 0.02 s frames, density drops 0.01 per frame.
-            pollutionDensity -= Time.deltaTime / dissapearingTime * 2.5f;
-            postProcessingVolume.weight -= (Time.deltaTime / dissapearingTime) / 2;
+            // with 5 s left and 0.02 s frames, density drops 0.01 per frame. Neither falls below zero.
+            pollutionDensity = Mathf.Max(0f, pollutionDensity - Time.deltaTime / Mathf.Max(dissapearingTime, Time.deltaTime) * 2.5f);
+            postProcessingVolume.weight = Mathf.Max(0f, postProcessingVolume.weight - (Time.deltaTime / Mathf.Max(dissapearingTime, Time.deltaTime)) / 2);
             var emission = pollutionCloudPS.emission;
             emission.rateOverTime = pollutionRange * pollutionDensity;
 
@@ -85,6 +85,7 @@ public class ClusterBehaviour : NetworkBehaviour
     [ClientRpc]
     public void CleanStateClientRpc()
     {
+        if (IsServer) { return; }
         var main = pollutionCloudPS.main;
         if (main.loop == true)
         {
@@ -99,8 +100,8 @@ public class ClusterBehaviour : NetworkBehaviour
         transform.Translate(-transform.up * Time.deltaTime * dissapearingSpeed);
         dissapearingTime -= Time.deltaTime;
 
-        pollutionDensity -= Time.deltaTime / dissapearingTime * 2.5f;
-        postProcessingVolume.weight -= (Time.deltaTime / dissapearingTime) / 2;
+        pollutionDensity = Mathf.Max(0f, pollutionDensity - Time.deltaTime / Mathf.Max(dissapearingTime, Time.deltaTime) * 2.5f);
+        postProcessingVolume.weight = Mathf.Max(0f, postProcessingVolume.weight - (Time.deltaTime / Mathf.Max(dissapearingTime, Time.deltaTime)) / 2);
         var emission = pollutionCloudPS.emission;
         emission.rateOverTime = pollutionRange * pollutionDensity;
     }

@@ -309,6 +309,11 @@ namespace UnityEngine
         {
             return (float)Math.Atan2(y, x);
         }
+
+        public static float Max(float a, float b)
+        {
+            return Math.Max(a, b);
+        }
     }
 
     public static class Screen

@@ -161,6 +161,8 @@ public class ScriptTests
         Assert.True(scene.cluster.transform.position.y < 0 && scene.volume.weight < 1);
         Assert.True(scene.pollutionCloud.emission.rateOverTime < 20);
         Frames(30);
+        Assert.True(scene.cluster != null);
+        Frames(20);
         Assert.True(scene.cluster == null);
     }
 
