@@ -113,9 +113,9 @@ public class DefusableBehaviour : MonoBehaviour
     /// <summary>
     /// Takes a signed amount; the deactivator passes negative values to drain health.
     /// </summary>
-    public void AddHealth(float health)
+    public void AddHealth(float amount)
     {
-        this.health += health;
+        health += amount;
     }
 
     public bool IsDeactivated()
